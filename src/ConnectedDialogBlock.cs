@@ -1,0 +1,23 @@
+using System;
+using UnityEngine;
+using UnityEngine.UI;
+using UnityEngine.UI.Extensions;
+using TMPro;
+using Newtonsoft.Json;
+using HSVPicker;
+using SFB;
+using System.Timers;
+
+[System.Serializable]
+public class ConnectedDialogBlock
+{
+	public DialogBlock conected;
+	public UILineRenderer lineRenderer;
+	public Image arrow;
+	
+	public ConnectedDialogBlock(DialogBlock conected, UILineRenderer lineRenderer, Image arrow){
+		this.conected = conected;
+		this.lineRenderer = lineRenderer;
+		this.arrow = arrow;
+	}
+}
