@@ -8,7 +8,9 @@ using Newtonsoft.Json;
 using HSVPicker;
 using SFB;
 using System.Timers;
+using Dialog;
 
+namespace Dialog {
 [System.Serializable]
 public class Animation {
     public string anim_lib = "";
@@ -19,6 +21,7 @@ public class Animation {
     public object Shallowcopy() {
         return this.MemberwiseClone();
     }
+}
 }
 [System.Serializable]
 public class GoToCoords {

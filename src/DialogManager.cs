@@ -238,7 +238,8 @@ public class DialogManager : MonoBehaviour
             new_obj.id = -2;
             new_obj.ConnectedDialogBlock = new Dictionary<DialogBlock, ConnectedDialogBlock>();
             new_obj.FromConnectedDialogBlock =new List<DialogBlock>();
-            dial.SetBlockSerialized(new_obj);
+            dial.SetBlockSerialized(new_obj, true);
+            dial.blocksave.pos = transform_pos;
             dial.SetColour(new Color(fromcoppy.color[0],fromcoppy.color[1], fromcoppy.color[2],fromcoppy.color[3]));
             dial.charText.text = "";
 
@@ -264,6 +265,13 @@ public class DialogManager : MonoBehaviour
                 dialogManagerSave.dialogBlocksSave.Remove(dial.blockSerialized.id);
                 Destroy(dial.gameObject);
             }));
+        }
+
+        if (Input.GetKey(KeyCode.LeftControl) && !Input.GetKey(KeyCode.LeftShift) && Input.GetKeyDown(KeyCode.Z) && History.Count > 0)
+        {
+            Action undo = History[History.Count - 1];
+            History.RemoveAt(History.Count - 1);
+            undo();
         }
 
         if (Input.GetKeyDown(KeyCode.Escape)&&EditingBlock.instance.edit.activeSelf)
@@ -388,9 +396,8 @@ public class DialogManager : MonoBehaviour
         });
         eventtrigger.triggers.Add(entry);
 
+        dial.SetBlockSerialized(new DialogBlockSerialized(), true);
         dial.blocksave.pos = pos;
-
-        dial.SetBlockSerialized(new DialogBlockSerialized());
         dial.blocksave.height = 98.67664f;
         dial.blocksave.width = 287.9429f;
         dial.GetComponent<RectTransform>().pivot = new Vector2(0, 1);
@@ -458,7 +465,7 @@ public class DialogManager : MonoBehaviour
         }
         
 
-        dial.SetBlockSerialized(new DialogBlockSerialized());
+        dial.SetBlockSerialized(new DialogBlockSerialized(), true);
             dial.blocksave.height = 98.67664f;
             dial.blocksave.width = 287.9429f;
         
@@ -521,7 +528,7 @@ public class DialogManager : MonoBehaviour
 		}
 
 
-		dial.SetBlockSerialized(new DialogBlockSerialized());
+		dial.SetBlockSerialized(new DialogBlockSerialized(), true);
 		dial.blocksave.height = 98.67664f;
 		dial.blocksave.width = 287.9429f;
 
