@@ -20,6 +20,7 @@ static class Host
     {
         Console.OutputEncoding = new UTF8Encoding(false);
         Scene.Build();
+        Player.Frame();
         var lines = new BlockingCollection<string>();
         new Thread(() =>
         {
