@@ -161,7 +161,7 @@ namespace UnityEngine
         {
             for (Type t = from.GetType(); t != typeof(Component) && t != typeof(object); t = t.BaseType)
                 foreach (FieldInfo f in t.GetFields(AnyInstance | BindingFlags.DeclaredOnly))
-                    if ((f.IsPublic || f.IsDefined(typeof(SerializeField))) && !f.IsInitOnly && Map(f.GetValue(from), map, out object value))
+                    if ((f.IsPublic || f.IsDefined(typeof(SerializeField))) && Map(f.GetValue(from), map, out object value))
                         f.SetValue(to, value);
         }
 
