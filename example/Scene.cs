@@ -114,7 +114,6 @@ static class Scene
         On(connector, EventTriggerType.EndDrag).AddPersistentListener(dialogBlock.LineDragEnd);
         dialogBlock.to_set_on_started_block = new[] { header, body };
         dialogBlock.resize = resize;
-        dialogBlock.smooth = 10;
         resize.dialogBlock = dialogBlock;
         resize.rectTransform = header.rectTransform;
         GameObject line = Node("Line", prefabs, 0, 0);
