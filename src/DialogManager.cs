@@ -678,6 +678,7 @@ out transform_pos);
     public async void Save()
     {
         saveindicator.SetActive(true);
+        dialogManagerSave.last_backup_count_save++;
         string jsong = JsonConvert.SerializeObject(dialogManagerSave, Newtonsoft.Json.Formatting.Indented, new JsonSerializerSettings { ReferenceLoopHandling = ReferenceLoopHandling.Ignore });
 
         if (!Directory.Exists(ApplicationMainPath + dialogManagerSave.projectName))
@@ -695,7 +696,6 @@ out transform_pos);
 
 
         File.WriteAllText(ApplicationMainPath + dialogManagerSave.projectName + "/" + dialogManagerSave.projectName + ".json", jsong);
-        dialogManagerSave.last_backup_count_save++;
         File.WriteAllText(ApplicationMainPath + dialogManagerSave.projectName + "/" + "backups/" + dialogManagerSave.projectName + "_" + dialogManagerSave.last_backup_count_save.ToString() + ".json", jsong);
 
         string folderPath = ApplicationMainPath + dialogManagerSave.projectName + "/" + "backups/";
@@ -884,7 +884,6 @@ out transform_pos);
     {
         if (Directory.Exists(ApplicationMainPath + nazwa_projektu.text))
             return;
-        dialogManagerSave.projectName = nazwa_projektu.text;
         int output;
         if (!int.TryParse(ilosc_backapow.text, out output))
         {
@@ -898,6 +897,7 @@ out transform_pos);
             return;
         }
 	    dialogManagerSave.backup_cooldown = output2;
+        dialogManagerSave.projectName = nazwa_projektu.text;
 
 
         foreach (var item in toturnoffwhenload)
@@ -908,6 +908,8 @@ out transform_pos);
         nw.SetActive(false);
 
         Save();
+        BackupIE = BackupSaveAutomate(dialogManagerSave.backup_cooldown);
+        StartCoroutine(BackupIE);
     }
     [System.Serializable] class SetUpDialogBlocks
     {

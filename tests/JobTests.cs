@@ -46,6 +46,8 @@ public class JobTests
         Assert.DoesNotContain("SavedIndicator at", output.Split(new[] { "Toolbar at" }, 0)[1]);
         Assert.Equal(new[] { "demo_3.json", "demo_4.json" }, Directory.GetFiles(s.Projects("demo/backups")).Select(Path.GetFileName).OrderBy(n => n));
         Assert.NotNull(s.Block(1));
+        s.Run(Load + "key LeftControl+S\nwait 100");
+        Assert.Equal(new[] { "demo_4.json", "demo_5.json" }, Directory.GetFiles(s.Projects("demo/backups")).Select(Path.GetFileName).OrderBy(n => n));
     }
 
     [Fact]

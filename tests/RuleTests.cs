@@ -11,21 +11,23 @@ public class RuleTests
     public void NewProject_CreatesNothing_ForExistingNameOrNonNumbers()
     {
         var s = new Session();
-        Directory.CreateDirectory(s.Projects("taken"));
-        string output = s.Run("type ProjectName taken\ntype BackupCount 3\ntype BackupPeriod 60\nclick Create\n" +
-            "type ProjectName a\ntype BackupCount x\nclick Create\ntype ProjectName b\ntype BackupCount 3\ntype BackupPeriod 1.5\nclick Create\nshow NewProject");
-        Assert.Equal(new[] { "taken" }, Directory.GetDirectories(s.Projects()).Select(Path.GetFileName));
-        Assert.Empty(Directory.GetFileSystemEntries(s.Projects("taken")));
+        s.Run(Create);
+        string output = s.Run(Create + "type ProjectName a\ntype BackupCount x\nclick Create\n" +
+            "type ProjectName b\ntype BackupCount 3\ntype BackupPeriod 1.5\nclick Create\nshow NewProject\n" + Load);
+        Assert.Equal(new[] { "demo" }, Directory.GetDirectories(s.Projects()).Select(Path.GetFileName));
+        Assert.Single(Directory.GetFiles(s.Projects("demo/backups")));
         Assert.Contains("NewProject at", output);
+        Assert.Contains("Discord presence: Creating demo", output);
     }
 
     [Fact]
     public void Load_SavesByItselfEveryBackupPeriod()
     {
         var s = new Session();
-        s.Run(Create.Replace("BackupPeriod 60", "BackupPeriod 1"));
+        s.Run(Create.Replace("BackupCount 3", "BackupCount 5").Replace("BackupPeriod 60", "BackupPeriod 1") + "wait 1500");
+        Assert.Equal(2, Directory.GetFiles(s.Projects("demo/backups")).Length);
         s.Run(Load + "wait 3500");
-        Assert.Equal(3, Directory.GetFiles(s.Projects("demo/backups")).Length);
+        Assert.Equal(5, Directory.GetFiles(s.Projects("demo/backups")).Length);
     }
 
     [Fact]
