@@ -131,6 +131,7 @@ static class Host
         {
             line.Append(" colour " + F(graphic.color));
             if (graphic.vertices.Count > 0) line.Append(" mesh" + string.Concat(graphic.vertices.Select(v => $" {F(v.position.x)},{F(v.position.y)}:{F(v.color)}")));
+            for (int i = 0; i + 2 < graphic.triangles.Count; i += 3) line.Append($" face {graphic.triangles[i]},{graphic.triangles[i + 1]},{graphic.triangles[i + 2]}");
         }
         if (g.GetComponent<TMP_Text>() is TMP_Text text) line.Append($" text \"{text.text.Replace("\n", "\\n")}\"");
         if (g.GetComponent<TMP_InputField>() is TMP_InputField field) line.Append($" field \"{field.text}\"");

@@ -24,6 +24,10 @@ public class Connect : MonoBehaviour
         foreach(var k in main_block.blockSerialized.ConnectedDialogBlock.ToList()) {
             if(k.Value.lineRenderer == GetComponent<UILineRenderer>()) {
                 main_block.blockSerialized.ConnectedDialogBlock.Remove(k.Key);
+                k.Key.blockSerialized.FromConnectedDialogBlock.Remove(main_block);
+                DialogManager.instance.dialogManagerSave.blocksmain.RemoveAll(line => line.lineRenderer == k.Value.lineRenderer);
+                Destroy(k.Value.arrow.gameObject);
+                Destroy(gameObject);
             }
         }
     }

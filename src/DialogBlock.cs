@@ -55,11 +55,11 @@ public class DialogBlock : MonoBehaviour , IDropHandler {
 
 	public void SetStartedBlock() {
 
-		if (DialogManager.instance.dialogManagerSave.id_bloku_startujoncego_dialog != -2) {
+		if (DialogManager.instance.dialogManagerSave.id_bloku_startujoncego_dialog != -2 && DialogManager.instance.dialogBlocks.ContainsKey(DialogManager.instance.dialogManagerSave.id_bloku_startujoncego_dialog)) {
 			DialogManager.instance.dialogBlocks[DialogManager.instance.dialogManagerSave.id_bloku_startujoncego_dialog].UnSetStartedBlock();
 		}
 		foreach (Image m in to_set_on_started_block) {
-			m.color = new Color(0, 255, 41, 255);
+			m.color = new Color(0, 1, 41 / 255f, 1);
 		}
 		DialogManager.instance.dialogManagerSave.id_bloku_startujoncego_dialog = this.blockSerialized.id;
 	}
@@ -133,6 +133,7 @@ public class DialogBlock : MonoBehaviour , IDropHandler {
 			DialogManager.instance.History.Add(() => {
 				this.blockSerialized.ConnectedDialogBlock.Remove(block);
 				Destroy(linerenderer.gameObject);
+				Destroy(arrow.gameObject);
 				DialogManager.instance.dialogManagerSave.blocksmain.Remove(saveserialized);
 				block.blockSerialized.FromConnectedDialogBlock.Remove(this);
 			});
@@ -166,6 +167,7 @@ public class DialogBlock : MonoBehaviour , IDropHandler {
 	public void EndDrag(BaseEventData data) {
 		DialogManager.instance.History.Add(() => {
 			this.GetComponent<RectTransform>().position = this.beginpos;
+			this.blocksave.pos = this.transform.localPosition;
 		});
 	}
 
@@ -212,7 +214,8 @@ public class DialogBlock : MonoBehaviour , IDropHandler {
 			eventData.pointerDrag.transform.parent.parent.name != "Canvas" && 
 			eventData.pointerDrag.transform.parent.parent.name == "Dialog(Clone)") {
 			eventData.pointerDrag.transform.parent.parent.GetComponent<DialogBlock>().enddrag = false;
-			this.blockSerialized.FromConnectedDialogBlock.Add(eventData.pointerDrag.transform.parent.parent.GetComponent<DialogBlock>());
+			if (!this.blockSerialized.FromConnectedDialogBlock.Contains(eventData.pointerDrag.transform.parent.parent.GetComponent<DialogBlock>()))
+				this.blockSerialized.FromConnectedDialogBlock.Add(eventData.pointerDrag.transform.parent.parent.GetComponent<DialogBlock>());
 			eventData.pointerDrag.transform.parent.parent.GetComponent<DialogBlock>().Connect(this);
 		}
 	}

@@ -54,7 +54,7 @@ public class DialogManager : MonoBehaviour
         currentselected = selected;
         if (currentselected != null)
         {
-            currentselected.gameObject.GetComponent<Image>().color = new Color(255, 0, 0, 150);
+            currentselected.gameObject.GetComponent<Image>().color = new Color(1, 0, 0, 150 / 255f);
         }
 
     }
@@ -238,6 +238,11 @@ public class DialogManager : MonoBehaviour
             new_obj.id = -2;
             new_obj.ConnectedDialogBlock = new Dictionary<DialogBlock, ConnectedDialogBlock>();
             new_obj.FromConnectedDialogBlock =new List<DialogBlock>();
+            EventTrigger eventtrigger = dial.transform.GetChild(1).GetChild(2).GetComponent<EventTrigger>();
+            EventTrigger.Entry entry = new EventTrigger.Entry();
+            entry.eventID = EventTriggerType.LongPress;
+            entry.callback.AddListener((data) => { Remove(dial); });
+            eventtrigger.triggers.Add(entry);
             dial.SetBlockSerialized(new_obj, true);
             dial.blocksave.pos = transform_pos;
             dial.SetColour(new Color(fromcoppy.color[0],fromcoppy.color[1], fromcoppy.color[2],fromcoppy.color[3]));
@@ -437,6 +442,7 @@ public class DialogManager : MonoBehaviour
         foreach (ConnectedDialogBlockMain line in ConnectedDialogBlockMainToRemove)
         {
             line.main.blockSerialized.ConnectedDialogBlock.Remove(dial);
+            line.conected.blockSerialized.FromConnectedDialogBlock.Remove(line.main);
             dialogManagerSave.blocksmain.Remove(line);
             Destroy(line.lineRenderer.gameObject);
             Destroy(line.arrow.gameObject);
@@ -491,6 +497,11 @@ public class DialogManager : MonoBehaviour
         dial.blockSerialized.character = 1;
         dial.charText.text = "";
         dial.SetColour(new Color(0, 1, 0.011764706f, 1));
+        instance.History.Add(new System.Action(() => { 
+            dialogBlocks.Remove(dial.blockSerialized.id);
+            dialogManagerSave.dialogBlocksSave.Remove(dial.blockSerialized.id);
+            Destroy(dial.gameObject);
+        }));
         string ss =instance.characters[1];
         for (int n = 0; n < ss.Length; n++)
         {
@@ -499,12 +510,6 @@ public class DialogManager : MonoBehaviour
             await Task.Delay(100);
         }
         dial.charText.text += " ";
-
-        instance.History.Add(new System.Action(() => { 
-            dialogBlocks.Remove(dial.blockSerialized.id);
-            dialogManagerSave.dialogBlocksSave.Remove(dial.blockSerialized.id);
-            Destroy(dial.gameObject);
-        }));
     }
 
 	public void SpawnDialogBlock3()
@@ -555,6 +560,11 @@ public class DialogManager : MonoBehaviour
 		dial.blockSerialized.character = 2;
 		dial.charText.text = "";
 		dial.SetColour(new Color(0.65882355f, 1, 0f));
+        instance.History.Add(new System.Action(() => {
+            dialogBlocks.Remove(dial.blockSerialized.id);
+            dialogManagerSave.dialogBlocksSave.Remove(dial.blockSerialized.id);
+            Destroy(dial.gameObject);
+        }));
 		string ss = instance.characters[2];
 		for (int n = 0; n < ss.Length; n++)
 		{
@@ -564,11 +574,6 @@ public class DialogManager : MonoBehaviour
 		}
 
 		dial.charText.text += " ";
-        instance.History.Add(new System.Action(() => {
-            dialogBlocks.Remove(dial.blockSerialized.id);
-            dialogManagerSave.dialogBlocksSave.Remove(dial.blockSerialized.id);
-            Destroy(dial.gameObject);
-        }));
     }
 
 	public void BeginDrag(BaseEventData data) {
@@ -814,6 +819,8 @@ out transform_pos);
                 }
                 foreach (ConnectedDialogBlockMain line in ConnectedDialogBlockMainToRemove)
                 {
+                    line.main.blockSerialized.ConnectedDialogBlock.Remove(dial);
+                    line.conected.blockSerialized.FromConnectedDialogBlock.Remove(line.main);
                     dialogManagerSave.blocksmain.Remove(line);
                     Destroy(line.lineRenderer.gameObject);
                     Destroy(line.arrow.gameObject);

@@ -178,11 +178,11 @@ public class EditingBlock : MonoBehaviour
             currentEdited.blockSerialized.stop = tmp;
             
         });
-        // int.Parse throws on empty or non-numeric text, for example when the field is cleared
-        // before a new number is typed.
+        // Empty or non-numeric text, for example while the field is cleared before a new number is
+        // typed, leaves the time as it was.
         time.onValueChanged.AddListener((tmp) =>
         {
-            currentEdited.blockSerialized.time = int.Parse(tmp);
+            if (int.TryParse(tmp, out int value)) currentEdited.blockSerialized.time = value;
         });
 
         #region CAMERA
@@ -251,8 +251,8 @@ public class EditingBlock : MonoBehaviour
     }
 
     /// <summary>
-    /// One set of widgets per character row. The flag, length and wait fields must hold integers
-    /// because SetAnimations parses them.
+    /// One set of widgets per character row. SetAnimations stores the flag, length and wait fields
+    /// only while they hold integers.
     /// </summary>
     [System.Serializable]
     public class Animation_settings
@@ -283,9 +283,8 @@ public class EditingBlock : MonoBehaviour
     public List<GoTo_settings> goto_Settings_charactere = new List<GoTo_settings>();
 
     /// <summary>
-    /// Rewrites every character's From, To and WalkingStyle from the fields. int.Parse throws on
-    /// empty or non-integer text such as "1.5". Values written before the throw stay written, and
-    /// later entries keep their old values.
+    /// Rewrites every character's From, To and WalkingStyle from the fields. A field that holds no
+    /// number (no whole number for the walking style) leaves its value as it was.
     /// </summary>
     public void SetGoToCoords()
     {
@@ -293,18 +292,18 @@ public class EditingBlock : MonoBehaviour
         for (int i = 0; i < goto_Settings_charactere.Count; i++)
         {
             for (int u = 0; u < goto_Settings_charactere[i].Goto_from_coords.Length; u++)
-                currentEdited.blockSerialized.characetrs_gotocoords.characters[i].From[u] = int.Parse(goto_Settings_charactere[i].Goto_from_coords[u].text);
+                if (float.TryParse(goto_Settings_charactere[i].Goto_from_coords[u].text, out float value)) currentEdited.blockSerialized.characetrs_gotocoords.characters[i].From[u] = value;
             for (int u = 0; u < goto_Settings_charactere[i].Goto_to_coords.Length; u++)
-                currentEdited.blockSerialized.characetrs_gotocoords.characters[i].To[u] = int.Parse(goto_Settings_charactere[i].Goto_to_coords[u].text);
+                if (float.TryParse(goto_Settings_charactere[i].Goto_to_coords[u].text, out float value)) currentEdited.blockSerialized.characetrs_gotocoords.characters[i].To[u] = value;
 
-            currentEdited.blockSerialized.characetrs_gotocoords.characters[i].WalkingStyle = int.Parse(goto_Settings_charactere[i].Goto_walking_style.text);
+            if (int.TryParse(goto_Settings_charactere[i].Goto_walking_style.text, out int style)) currentEdited.blockSerialized.characetrs_gotocoords.characters[i].WalkingStyle = style;
         }
 
     }
 
     /// <summary>
-    /// Library and name are stored as typed. Flag, duration and wait are parsed as integers, so a
-    /// blank numeric field stops the copy with an exception part-way through the rows.
+    /// Library and name are stored as typed. Flag, duration and wait are stored only while they hold
+    /// integers; a blank or non-integer field leaves its value as it was.
     /// </summary>
     public void SetAnimations()
     {
@@ -316,9 +315,9 @@ public class EditingBlock : MonoBehaviour
         {
             currentEdited.blockSerialized.characetrs_animation.characters[i].anim_lib = animation_Settings_charactere[i].Animation_library.text;
             currentEdited.blockSerialized.characetrs_animation.characters[i].anim_name = animation_Settings_charactere[i].Animation_name.text;
-            currentEdited.blockSerialized.characetrs_animation.characters[i].flag = int.Parse(animation_Settings_charactere[i].Animation_flag.text);
-            currentEdited.blockSerialized.characetrs_animation.characters[i].EmoteDuration = int.Parse(animation_Settings_charactere[i].Animation_lenght.text);
-            currentEdited.blockSerialized.characetrs_animation.characters[i].WaitBeforePlayAnimation = int.Parse(animation_Settings_charactere[i].Animation_wait_bofore_animation.text);
+            if (int.TryParse(animation_Settings_charactere[i].Animation_flag.text, out int flag)) currentEdited.blockSerialized.characetrs_animation.characters[i].flag = flag;
+            if (int.TryParse(animation_Settings_charactere[i].Animation_lenght.text, out int duration)) currentEdited.blockSerialized.characetrs_animation.characters[i].EmoteDuration = duration;
+            if (int.TryParse(animation_Settings_charactere[i].Animation_wait_bofore_animation.text, out int wait)) currentEdited.blockSerialized.characetrs_animation.characters[i].WaitBeforePlayAnimation = wait;
         }
 
 
@@ -326,16 +325,16 @@ public class EditingBlock : MonoBehaviour
     }
 
     /// <summary>
-    /// Position and rotation are stored as whole numbers, so "2.5" makes int.Parse throw. Reverse
-    /// toggles are copied one to one onto x_y_z.
+    /// Position and rotation are stored as numbers such as "2.5"; a field that holds none leaves its
+    /// value as it was. Reverse toggles are copied one to one onto x_y_z.
     /// </summary>
     public void SetCamera()
     {
         if (setuping) return;
         for (int i = 0; i < camera_Settings.Camera_to_go_coords.Length; i++)
-            currentEdited.blockSerialized.cameraOptions.tocoords[i] = int.Parse(camera_Settings.Camera_to_go_coords[i].text);
+            if (float.TryParse(camera_Settings.Camera_to_go_coords[i].text, out float value)) currentEdited.blockSerialized.cameraOptions.tocoords[i] = value;
         for (int i = 0; i < camera_Settings.Camera_to_rot_coords.Length; i++)
-            currentEdited.blockSerialized.cameraOptions.toRot[i] = int.Parse(camera_Settings.Camera_to_rot_coords[i].text);
+            if (float.TryParse(camera_Settings.Camera_to_rot_coords[i].text, out float value)) currentEdited.blockSerialized.cameraOptions.toRot[i] = value;
         currentEdited.blockSerialized.cameraOptions.smooth = camera_Settings.Camera_smooth.isOn;
         for (int i = 0; i < camera_Settings.Camera_reverse.Length; i++)
             currentEdited.blockSerialized.cameraOptions.x_y_z[i] = camera_Settings.Camera_reverse[i].isOn;
@@ -343,24 +342,27 @@ public class EditingBlock : MonoBehaviour
 
     /// <summary>
     /// Stores the new index, then types the character's name into the block's label one letter
-    /// every 100 ms and adds a trailing space. A four-letter name takes about 400 ms.
+    /// every 100 ms and adds a trailing space. A four-letter name takes about 400 ms. Typing stays
+    /// on that block, and stops once a later change has retyped its label.
     /// </summary>
     public async void SetCharacter(int character_id)
     {
         if (setuping) return;
-        currentEdited.blockSerialized.character = character_id;
+        DialogBlock block = currentEdited;
+        block.blockSerialized.character = character_id;
         // Cleared first so the name is typed from empty.
-        currentEdited.charText.text = "";
+        block.charText.text = "";
         string text = DialogManager.instance.characters[character_id];
         for (int i = 0; i < text.Length; i++)
         {
             char c = text[i];
-            currentEdited.charText.text += c.ToString();
+            if (block.charText.text != text.Substring(0, i)) return;
+            block.charText.text += c.ToString();
             // The await returns control between letters, so the editor keeps running while the
             // name appears.
             await System.Threading.Tasks.Task.Delay(100);
         }
-        currentEdited.charText.text += " ";
+        if (block.charText.text == text) block.charText.text += " ";
     }
     /// <summary>
     /// Updates both the stored description and the block's visible text, so the canvas matches the

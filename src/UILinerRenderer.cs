@@ -31,5 +31,7 @@ public class UILinerRenderer : Graphic
         vh.AddVert(vertex);
         vertex.position = new Vector3(width, 0);
         vh.AddVert(vertex);
+        vh.AddTriangle(0, 1, 2);
+        vh.AddTriangle(2, 3, 0);
     }
 }

@@ -1,6 +1,7 @@
 // One test a job of the dialog editor, typed into the start as a user types it.
 using System.IO;
 using System.Linq;
+using Newtonsoft.Json.Linq;
 using Xunit;
 using static Session;
 
@@ -33,7 +34,7 @@ public class JobTests
         Assert.Contains("text \"Hi\"", after);
         Assert.Contains("text \"Player \"", after);
         Assert.Contains("colour 0,1,0.01,1", after);
-        Assert.Contains("colour 0,255,41,255", after);
+        Assert.Contains("colour 0,1,0.16,1", after);
     }
 
     [Fact]
@@ -89,7 +90,7 @@ public class JobTests
         var s = new Session();
         string output = s.Run(Create + TwoBlocks + "mouse 344 850\nclick\nshow Dialog(Clone)\nmouse 844 550\nclick\nclick\nshow Dialog(Clone)\nshow EditPanel");
         string[] shows = output.Split(new[] { "Dialog(Clone) at" }, 0);
-        Assert.StartsWith(" 200,900 size 287.94x98.68 colour 255,0,0,150", shows[1]);
+        Assert.StartsWith(" 200,900 size 287.94x98.68 colour 1,0,0,0.59", shows[1]);
         Assert.StartsWith(" 200,900 size 287.94x98.68 colour 255,0,0,0", shows[2]);
         Assert.Contains("text \"ID: 2\"", output);
         Assert.EndsWith("field \"3000\"", Line(output, "Time"));
@@ -132,12 +133,14 @@ public class JobTests
     }
 
     [Fact]
-    public void Disconnect_ClickOnLine_RemovesTheConnectionFromExport()
+    public void Disconnect_ClickOnLine_RemovesTheConnectionLineArrowFromSaveAndExport()
     {
         var s = new Session();
-        string output = s.Run(Create + TwoBlocks + ConnectAB + "mouse 600 851\nclick\nclick Export");
+        string output = s.Run(Create + TwoBlocks + ConnectAB + "mouse 600 851\nclick\nclick Export\nkey LeftControl+S\nwait 100\nshow LinesContainer");
         Assert.Contains("Disconnecd", output);
-        Assert.All(((Newtonsoft.Json.Linq.JObject)s.Json("_export")["dialogBlocksDone"]).Properties(), b => Assert.Empty(b.Value["to_id"]));
+        Assert.Empty(s.Json("_export")["dialogBlocksDone"]);
+        Assert.Equal("[]", s.Json()["blocksmainserialize"].ToString(0));
+        Assert.DoesNotContain("(Clone)", output);
     }
 
     [Fact]
@@ -187,24 +190,29 @@ public class JobTests
     }
 
     [Fact]
-    public void DeleteBlock_RemovesItsLinesAndArrows_NoLongerSaved()
+    public void DeleteBlock_RemovesItsLinesArrowsAndLinks_NoLongerSaved_AnotherBlockCanStart()
     {
         var s = new Session();
-        string output = s.Run(Create + TwoBlocks + ConnectAB + "mouse 844 550\nclick\nkey Delete\nwait 100\nshow DialogsContainer\nkey LeftControl+S");
+        string output = s.Run(Create + TwoBlocks + ConnectAB + "mouse 344 850\nclick\nkey Delete\nwait 100\nshow DialogsContainer\n" +
+            "mouse 844 550\nclick\nclick\ntoggle StartBlock\nkey Escape\nkey LeftControl+S\nclick Export");
         Assert.DoesNotContain("Line(Clone)", output);
         Assert.DoesNotContain("Arrow(Clone)", output);
         Assert.Equal(1, Count(output, "Dialog(Clone) at"));
-        Assert.Null(s.Block(2));
+        Assert.Null(s.Block(1));
         Assert.Equal("[]", s.Json()["blocksmainserialize"].ToString(0));
+        Assert.Equal(2, (int)s.Json()["id_bloku_startujoncego_dialog"]);
+        Assert.Empty(s.Json("_export")["dialogBlocksDone"]);
     }
 
     [Fact]
     public void Undo_RunsTheLastStepsOfMoveConnectAndAdd()
     {
         var s = new Session();
-        string output = s.Run(Create + TwoBlocks + ConnectAB + "mouse 844 550\ndrag 1000 300\nkey LeftControl+Z\nshow DialogsContainer\nkey LeftControl+Z\nkey LeftControl+Z\nwait 100\nshow DialogsContainer\nkey LeftControl+S");
+        string output = s.Run(Create + TwoBlocks + ConnectAB + "mouse 844 550\ndrag 1000 300\nkey LeftControl+Z\nshow DialogsContainer\nkey LeftControl+S\nwait 100\n" +
+            "key LeftControl+Z\nkey LeftControl+Z\nwait 100\nshow DialogsContainer\nkey LeftControl+S");
         string[] shows = output.Split(new[] { "DialogsContainer at" }, 0);
         Assert.Contains("Dialog(Clone) at 700,600", shows[1]);
+        Assert.Equal(700, (float)JObject.Parse(File.ReadAllText(s.Projects("demo/backups/demo_2.json")))["dialogBlocksSave"]["2"]["pos"]["x"]);
         Assert.Equal(1, Count(shows[2], "Dialog(Clone) at"));
         Assert.Null(s.Block(2));
         Assert.Equal("[]", s.Json()["blocksmainserialize"].ToString(0));
@@ -252,9 +260,9 @@ public class JobTests
     }
 
     [Fact]
-    public void LineGraphic_MeshIsFourCornersInItsColour()
+    public void LineGraphic_MeshIsFourCornersInItsColour_FilledByTwoTriangles()
     {
-        Assert.Contains("LineGraphic at 960,35 size 100x30 colour 0,0.5,1,1 mesh 0,0:0,0.5,1,1 0,30:0,0.5,1,1 100,30:0,0.5,1,1 100,0:0,0.5,1,1",
+        Assert.Contains("LineGraphic at 960,35 size 100x30 colour 0,0.5,1,1 mesh 0,0:0,0.5,1,1 0,30:0,0.5,1,1 100,30:0,0.5,1,1 100,0:0,0.5,1,1 face 0,1,2 face 2,3,0",
             new Session().Run("show LineGraphic"));
     }
 }

@@ -31,14 +31,17 @@ public class RuleTests
     }
 
     [Fact]
-    public void EditBlock_NonNumberInNumericField_LeavesValue_AndTheProgramGoesOn()
+    public void EditBlock_NonNumberInNumericField_LeavesValue_OtherFieldsStillWritten_DecimalsKept()
     {
         var s = new Session();
-        string output = s.Run(Create + "mouse 200 900\nkey LeftControl+A\nmouse 344 850\nclick\nclick\ntype Time abc\ntype CamY -\ntype Anim1Flag x\ntype Walk2FromZ x\ntype Desc ok\nkey LeftControl+S");
-        Assert.Contains("System.FormatException", output);
+        string output = s.Run(Create + "mouse 200 900\nkey LeftControl+A\nmouse 344 850\nclick\nclick\ntype Time abc\ntype CamX 2.5\ntype CamY -\ntoggle Smooth\n" +
+            "type Anim1Flag x\ntype Anim2Lib ped\ntype Walk1FromX 1.5\ntype Walk2FromZ\ntype Walk2Style 6\ntype Desc ok\nkey LeftControl+S");
+        Assert.DoesNotContain("Exception", output);
         var block = s.Block(1)["dialogBlockSerialized"];
-        Assert.Equal("ok|3000|0|0|0", string.Join("|", block["desc"], block["time"], block["cameraOptions"]["tocoords"]["y"],
-            block["characetrs_animation"]["characters"][0]["flag"], block["characetrs_gotocoords"]["characters"][1]["From"]["z"]));
+        Assert.Equal("ok|3000|2.5|0|True", string.Join("|", block["desc"], block["time"], block["cameraOptions"]["tocoords"]["x"], block["cameraOptions"]["tocoords"]["y"], block["cameraOptions"]["smooth"]));
+        Assert.Equal("0|ped", string.Join("|", block["characetrs_animation"]["characters"][0]["flag"], block["characetrs_animation"]["characters"][1]["anim_lib"]));
+        var walks = block["characetrs_gotocoords"]["characters"];
+        Assert.Equal("1.5|0|6", string.Join("|", walks[0]["From"]["x"], walks[1]["From"]["z"], walks[1]["WalkingStyle"]));
     }
 
     [Fact]

@@ -80,8 +80,10 @@ namespace UnityEngine.UI
     public class VertexHelper
     {
         internal readonly List<UIVertex> vertices = new List<UIVertex>();
-        public void Clear() => vertices.Clear();
+        internal readonly List<int> triangles = new List<int>();
+        public void Clear() { vertices.Clear(); triangles.Clear(); }
         public void AddVert(UIVertex v) => vertices.Add(v);
+        public void AddTriangle(int a, int b, int c) => triangles.AddRange(new[] { a, b, c });
     }
 
     public class Graphic : MonoBehaviour
@@ -90,6 +92,7 @@ namespace UnityEngine.UI
         internal bool dirty = true;
         // The mesh of the last canvas rebuild, in local coordinates: what the renderer would draw.
         public List<UIVertex> vertices { get; private set; } = new List<UIVertex>();
+        public List<int> triangles { get; private set; } = new List<int>();
         public RectTransform rectTransform => (RectTransform)transform;
 
         public void SetAllDirty() => dirty = true;
@@ -101,6 +104,7 @@ namespace UnityEngine.UI
             var vh = new VertexHelper();
             OnPopulateMesh(vh);
             vertices = vh.vertices;
+            triangles = vh.triangles;
             dirty = false;
         }
 
