@@ -65,7 +65,6 @@ public class DialogBlock : MonoBehaviour , IDropHandler {
 	}
 
 	public void OnClick(BaseEventData data) {
-		PointerEventData eventData = (PointerEventData)data;
 		click++;
 		DialogManager.instance.SetupCurentSelected(this);
 		if (click >= 2) {
@@ -154,8 +153,6 @@ public class DialogBlock : MonoBehaviour , IDropHandler {
 	public void Drag(BaseEventData data) {
 		PointerEventData eventData = (PointerEventData)data;
 
-		Vector2 deltaPosition = eventData.position - lastposition;
-
 		lastposition = eventData.position;
 
 		Vector2 localpoint;
@@ -176,8 +173,6 @@ public class DialogBlock : MonoBehaviour , IDropHandler {
 
 		tmp_linerenderer = Instantiate(LinerendererPrefab, lineshover2).GetComponent<UILineRenderer>();
 
-		PointerEventData eventData = (PointerEventData)data;
-
 		tmp_linerenderer.Points = new Vector2[2]; 
 		Vector2 localpoint;
 		RectTransformUtility.ScreenPointToLocalPointInRectangle(DialogManager.instance.DialogsContainer.GetComponent<RectTransform>(), (Vector2)Input.mousePosition, DialogManager.instance.camera_main, out localpoint);
@@ -186,8 +181,6 @@ public class DialogBlock : MonoBehaviour , IDropHandler {
 		tmp_linerenderer.Points[1] = new Vector2(0, 0);
 	}
 	public void LineDrag(BaseEventData data) {
-		PointerEventData eventData = (PointerEventData)data;
-
 		Vector2 localpoint;
 		RectTransformUtility.ScreenPointToLocalPointInRectangle(DialogManager.instance.DialogsContainer.GetComponent<RectTransform>(), (Vector2)Input.mousePosition, DialogManager.instance.camera_main, out localpoint);
 
@@ -198,7 +191,6 @@ public class DialogBlock : MonoBehaviour , IDropHandler {
 	public async void LineDragEnd(BaseEventData data) {
 		Destroy(tmp_linerenderer.gameObject);
 
-		int count = this.blockSerialized.ConnectedDialogBlock.Count;
 		await Task.Delay(200);
 		if(enddrag) {
 			Vector2 localpoint;

@@ -311,8 +311,8 @@ public class DialogManager : MonoBehaviour
 
                 //setup arrow
                 
-                RectTransform transform_main = (RectTransform)line.main.GetComponent<RectTransform>();
-                RectTransform transform_conected = (RectTransform)line.conected.GetComponent<RectTransform>();
+                RectTransform transform_main = line.main.GetComponent<RectTransform>();
+                RectTransform transform_conected = line.conected.GetComponent<RectTransform>();
                 Vector3 pivot_trans_main = transform_main.rect.center;
                 Vector3 pivot_trans = transform_conected.rect.center;
 
@@ -582,12 +582,6 @@ public class DialogManager : MonoBehaviour
     }
     public void Scroll(BaseEventData data) {
         PointerEventData pointerData = (PointerEventData)data;
-        Vector2 transform_pos = new Vector2();
-        RectTransformUtility.ScreenPointToLocalPointInRectangle(
-DialogsContainerScroll.GetComponent<RectTransform>(),
-Input.mousePosition,
-instance.camera_main,
-out transform_pos);
 
         if (pointerData.scrollDelta.y > 0)
         {
@@ -598,13 +592,6 @@ out transform_pos);
         {
             pointerData.scrollDelta = new Vector2(0, -0.25f);
         }
-        Vector2 newtransform_pos = new Vector2();
-        RectTransformUtility.ScreenPointToLocalPointInRectangle(
-    DialogsContainerScroll.GetComponent<RectTransform>(),
-    Input.mousePosition,
-    instance.camera_main,
-    out newtransform_pos);
-        
         Vector3 newscale=Vector3.Lerp(DialogsContainerScroll.localScale, DialogsContainerScroll.localScale + (new Vector3(pointerData.scrollDelta.y, pointerData.scrollDelta.y, pointerData.scrollDelta.y)*scrollsensitive), Time.deltaTime * smooth_scroll);
         if (newscale.x <= 0) return;
 	    DialogsContainerScroll.localScale = newscale;
@@ -615,7 +602,6 @@ out transform_pos);
     {
         RectTransform Posrect = DialogsContainer.GetComponent<RectTransform>();
         Vector2 relativeMousePosition = screen_pos - new Vector2(Posrect.transform.position.x, Posrect.transform.position.y);
-        relativeMousePosition = new Vector2(relativeMousePosition.x , relativeMousePosition.y );
         
         return relativeMousePosition;
     }
@@ -877,10 +863,9 @@ out transform_pos);
     public async Task MakeAuthor(DialogBlock dial,string character_npc)
     {
 		dial.charText.text = "";
-        string ss = character_npc;
-        for (int n = 0; n < ss.Length; n++)
+        for (int n = 0; n < character_npc.Length; n++)
         {
-            char item = ss[n];
+            char item = character_npc[n];
             dial.charText.text += item.ToString();
 
             await Task.Delay(10);

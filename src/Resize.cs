@@ -12,8 +12,6 @@ public class Resize : MonoBehaviour
     public RectTransform rectTransform;
     public void Resizing(BaseEventData data)
     {
-        PointerEventData pointerEvent = (PointerEventData)data;
-
         Vector2 corners;
         RectTransformUtility.ScreenPointToLocalPointInRectangle(GetComponent<RectTransform>(),Input.mousePosition, DialogManager.instance.camera_main, out corners);
         // Local y increases upward, so it is negated to make dragging downward give a positive

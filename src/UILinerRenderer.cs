@@ -18,7 +18,6 @@ public class UILinerRenderer : Graphic
         vh.Clear();
         float width = rectTransform.rect.width;
         float height = rectTransform.rect.height;
-        float thicknes2 = thicknes * thicknes / 2;
         UIVertex vertex = UIVertex.simpleVert;
         vertex.color = color;
         // Added in the order origin, (0, height), (width, height), (width, 0), which gives them
