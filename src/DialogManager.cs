@@ -659,9 +659,9 @@ public class DialogManager : MonoBehaviour
     public void Export()
     {
 
-        string jsong = JsonConvert.SerializeObject(new SetUpDialogBlocks(dialogManagerSave.id_bloku_startujoncego_dialog, dialogBlocksDone), Newtonsoft.Json.Formatting.Indented, new JsonSerializerSettings { ReferenceLoopHandling = ReferenceLoopHandling.Ignore });
+        string json = JsonConvert.SerializeObject(new SetUpDialogBlocks(dialogManagerSave.id_bloku_startujoncego_dialog, dialogBlocksDone), Newtonsoft.Json.Formatting.Indented, new JsonSerializerSettings { ReferenceLoopHandling = ReferenceLoopHandling.Ignore });
 
-        File.WriteAllText(ApplicationMainPath + dialogManagerSave.projectName + "/" + dialogManagerSave.projectName + "_export.json", jsong);
+        File.WriteAllText(ApplicationMainPath + dialogManagerSave.projectName + "/" + dialogManagerSave.projectName + "_export.json", json);
 
     }
     public GameObject nw;
@@ -670,7 +670,7 @@ public class DialogManager : MonoBehaviour
     {
         saveindicator.SetActive(true);
         dialogManagerSave.last_backup_count_save++;
-        string jsong = JsonConvert.SerializeObject(dialogManagerSave, Newtonsoft.Json.Formatting.Indented, new JsonSerializerSettings { ReferenceLoopHandling = ReferenceLoopHandling.Ignore });
+        string json = JsonConvert.SerializeObject(dialogManagerSave, Newtonsoft.Json.Formatting.Indented, new JsonSerializerSettings { ReferenceLoopHandling = ReferenceLoopHandling.Ignore });
 
         if (!Directory.Exists(ApplicationMainPath + dialogManagerSave.projectName))
         {
@@ -686,8 +686,8 @@ public class DialogManager : MonoBehaviour
 
 
 
-        File.WriteAllText(ApplicationMainPath + dialogManagerSave.projectName + "/" + dialogManagerSave.projectName + ".json", jsong);
-        File.WriteAllText(ApplicationMainPath + dialogManagerSave.projectName + "/" + "backups/" + dialogManagerSave.projectName + "_" + dialogManagerSave.last_backup_count_save.ToString() + ".json", jsong);
+        File.WriteAllText(ApplicationMainPath + dialogManagerSave.projectName + "/" + dialogManagerSave.projectName + ".json", json);
+        File.WriteAllText(ApplicationMainPath + dialogManagerSave.projectName + "/" + "backups/" + dialogManagerSave.projectName + "_" + dialogManagerSave.last_backup_count_save.ToString() + ".json", json);
 
         string folderPath = ApplicationMainPath + dialogManagerSave.projectName + "/" + "backups/";
         if (Directory.GetFiles(folderPath, "*", SearchOption.TopDirectoryOnly).Length > dialogManagerSave.backupcount)
